@@ -1,0 +1,41 @@
+using System;
+
+namespace ElteVex
+{
+    /// <summary>
+    /// Status picks the row's colours in TableSource. Selected only matters for BROWSE rows.
+    /// </summary>
+    public class TableItem //ie a row in the ListView
+    {
+        public string Heading { get; set; }
+        public string SubHeading { get; set; }
+        public string ImageName { get; set; }
+        public string LinkData { get; set; }
+        public string LinkData2 { get; set; }
+        public string LinkData3 { get; set; }
+        public string status { get; set; }
+        public DateTime dte { get; set; }
+        public int recommend_val { get; set; }
+        public bool selected { get; set; }
+
+        public TableItem()
+        {
+        }
+        /// <summary>
+        /// Browse rows link to their own heading. Their status is lowercase, so the switch sends
+        /// them to the default branch rather than the BROWSE case.
+        /// </summary>
+        public TableItem(string heading, Boolean browse = false)
+        {
+            Heading = heading; SubHeading = "";
+            if (browse) { LinkData = heading; status = "browse"; }
+        }
+        /// <summary>
+        /// SubHeading is set to "" so the row only counts as a spacer when the heading is also "".
+        /// </summary>
+        public TableItem(string heading, string status)
+        {
+            Heading = heading; SubHeading = ""; this.status = status;
+        }
+    }
+}
