@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -19,7 +20,7 @@ namespace ElteVex
 	/// Handling orientation and screen-size changes here means rotating does not recreate the
 	/// activity, so OnCreate does not run again and the menu list is not rebuilt.
 	/// </summary>
-	[Activity(Label = "SyvaTec", Theme = "@style/MyTheme", Icon = "@drawable/LaunchIcon", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize)]
+	[Activity(Label = "SyvaTec", MainLauncher = true, Theme = "@style/MyTheme", Icon = "@drawable/LaunchIcon", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize)]
 	public class MainActivity : Activity
     {
         TextView lblWarnings;
@@ -589,6 +590,11 @@ namespace ElteVex
             // Forwarded so that permission requests made through Xamarin.Essentials complete.
             Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+
+            // The user said Yes in CheckPermission's dialog: once the phone has granted it, the
+            // nearby search goes on from where it stopped.
+            if (wait_for_location_permission && grantResults.All(g => g == Android.Content.PM.Permission.Granted))
+                ProcessMenu("MAIN~NEARBY");
         }
     }
 }
