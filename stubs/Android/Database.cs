@@ -1,0 +1,62 @@
+// Stand-in for Android.Database: a cursor over rows that a query returned.
+using System;
+using System.Collections.Generic;
+
+namespace Android.Database
+{
+    public interface ICursor
+    {
+        int Count { get; }
+        bool MoveToFirst();
+        bool MoveToNext();
+        bool MoveToPosition(int position);
+        string GetString(int columnIndex);
+        int GetInt(int columnIndex);
+        long GetLong(int columnIndex);
+    }
+
+    /// <summary>Starts before the first row; reading outside the rows throws, as on a phone.</summary>
+    public class MatrixCursor : Java.Lang.Object, ICursor
+    {
+        readonly List<object[]> rows;
+        int position = -1;
+
+        internal MatrixCursor(List<object[]> rows)
+        {
+            this.rows = rows;
+        }
+
+        public int Count { get { return rows.Count; } }
+
+        public bool MoveToFirst() { return MoveToPosition(0); }
+
+        public bool MoveToNext() { return MoveToPosition(position + 1); }
+
+        public bool MoveToPosition(int position)
+        {
+            this.position = Math.Max(-1, Math.Min(position, rows.Count));
+            return this.position >= 0 && this.position < rows.Count;
+        }
+
+        object Get(int column)
+        {
+            if (position < 0 || position >= rows.Count)
+                throw new IndexOutOfRangeException("Index " + position + " requested, with a size of " + rows.Count);
+            return rows[position][column];
+        }
+
+        public string GetString(int columnIndex)
+        {
+            object v = Get(columnIndex);
+            return v is bool ? ((bool)v ? "1" : "0") : v?.ToString();
+        }
+
+        public int GetInt(int columnIndex) { return (int)GetLong(columnIndex); }
+
+        public long GetLong(int columnIndex)
+        {
+            object v = Get(columnIndex);
+            return v == null ? 0 : v is bool ? ((bool)v ? 1 : 0) : Convert.ToInt64(v);
+        }
+    }
+}

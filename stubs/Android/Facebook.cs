@@ -1,0 +1,171 @@
+// Stand-in for the Facebook SDK (Xamarin.Facebook): no account is signed in until the console
+// phone's "facebook FIRST LAST EMAIL" command; the profile trackers are then told, and a "me"
+// graph request answers with that account's first_name, last_name and email.
+using System.Collections.Generic;
+using Android.Content;
+using Org.Json;
+
+namespace Xamarin.Facebook
+{
+    public static class FacebookSdk
+    {
+        public static string ApplicationId { get; set; }
+
+        public static void SdkInitialize(Context applicationContext)
+        {
+        }
+    }
+
+    public class FacebookException : Java.Lang.Exception
+    {
+        public FacebookException(string message) : base(message) { }
+    }
+
+    public interface IFacebookCallback
+    {
+        void OnCancel();
+        void OnError(FacebookException error);
+        void OnSuccess(Java.Lang.Object result);
+    }
+
+    public interface ICallbackManager
+    {
+        bool OnActivityResult(int requestCode, int resultCode, Intent data);
+    }
+
+    public static class CallbackManagerFactory
+    {
+        public static ICallbackManager Create()
+        {
+            return new CallbackManager();
+        }
+
+        class CallbackManager : ICallbackManager
+        {
+            public bool OnActivityResult(int requestCode, int resultCode, Intent data)
+            {
+                return false;
+            }
+        }
+    }
+
+    public sealed class AccessToken : Java.Lang.Object
+    {
+        public static AccessToken CurrentAccessToken { get; set; }
+
+        internal AccessToken(string userId, string email)
+        {
+            UserId = userId;
+            Email = email;
+        }
+
+        internal readonly string UserId, Email;
+    }
+
+    public sealed class Profile : Java.Lang.Object
+    {
+        public static Profile CurrentProfile { get; internal set; }
+
+        internal Profile(string firstName, string lastName)
+        {
+            FirstName = firstName;
+            LastName = lastName;
+        }
+
+        public string FirstName { get; }
+        public string LastName { get; }
+        public string Name { get { return FirstName + " " + LastName; } }
+    }
+
+    /// <summary>A started tracker hears of every change of the current profile, on the UI thread.</summary>
+    public abstract class ProfileTracker : Java.Lang.Object
+    {
+        internal static readonly List<ProfileTracker> Started = new List<ProfileTracker>();
+
+        protected abstract void OnCurrentProfileChanged(Profile oldProfile, Profile currentProfile);
+
+        public void StartTracking()
+        {
+            lock (Started)
+                if (!Started.Contains(this)) Started.Add(this);
+        }
+
+        /// <summary>Signs an account in and tells the trackers.</summary>
+        internal static void SetCurrent(AccessToken token, Profile profile)
+        {
+            Profile old = Profile.CurrentProfile;
+            AccessToken.CurrentAccessToken = token;
+            Profile.CurrentProfile = profile;
+            List<ProfileTracker> trackers;
+            lock (Started) trackers = new List<ProfileTracker>(Started);
+            foreach (ProfileTracker t in trackers)
+                Phone.Device.Post(() => t.OnCurrentProfileChanged(old, profile));
+        }
+    }
+
+    public class GraphResponse : Java.Lang.Object
+    {
+    }
+
+    public class GraphRequest : Java.Lang.Object
+    {
+        readonly AccessToken token;
+        readonly IGraphJSONObjectCallback callback;
+
+        GraphRequest(AccessToken token, IGraphJSONObjectCallback callback)
+        {
+            this.token = token;
+            this.callback = callback;
+        }
+
+        public Android.OS.Bundle Parameters { get; set; }
+
+        public static GraphRequest NewMeRequest(AccessToken accessToken, IGraphJSONObjectCallback callback)
+        {
+            return new GraphRequest(accessToken, callback);
+        }
+
+        /// <summary>The answer comes on the UI thread: the token's account, or null and an error without one.</summary>
+        public void ExecuteAsync()
+        {
+            JSONObject json = null;
+            Profile profile = Profile.CurrentProfile;
+            if (token != null && token == AccessToken.CurrentAccessToken && profile != null)
+                json = new JSONObject().Put("id", token.UserId).Put("first_name", profile.FirstName).Put("last_name", profile.LastName).Put("email", token.Email);
+            Phone.Device.Post(() => callback.OnCompleted(json, new GraphResponse()));
+        }
+
+        public interface IGraphJSONObjectCallback
+        {
+            void OnCompleted(JSONObject @object, GraphResponse response);
+        }
+    }
+}
+
+namespace Xamarin.Facebook.Login
+{
+    /// <summary>The app only imports this namespace.</summary>
+    public class LoginManager : Java.Lang.Object
+    {
+    }
+}
+
+namespace Xamarin.Facebook.Login.Widget
+{
+    /// <summary>A tap does nothing here: accounts sign in with the console phone's "facebook" command.</summary>
+    public class LoginButton : Android.Widget.Button
+    {
+        public LoginButton(Context context) : base(context)
+        {
+            Text = "Log in with Facebook";
+        }
+
+        public void SetReadPermissions(IList<string> permissions)
+        {
+        }
+
+        public void RegisterCallback(ICallbackManager callbackManager, IFacebookCallback callback)
+        {
+        }
+    }
+}
