@@ -804,9 +804,10 @@ namespace ElteVex
 				}
             }
             // Outside August of the festival year, an info row is shown instead of running a
-            // search. Note that tableItems is not cleared first on this path.
+            // search.
             if (dte.Month != 8 || dte.Year != 2020)
 			{
+				tableItems.Clear();
 				TableItem ti = new TableItem("Nearby Shows not available", "INFO");
 				ti.SubHeading = "This option is only available during the Fringe.";
 				tableItems.Add(ti);
