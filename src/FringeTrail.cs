@@ -147,22 +147,23 @@ namespace ElteVex
 
         protected async void GetLocationAndOpen(DateTime dte)
         {
+            double lat = -999;
+            double lon = -999;
             try
             {
                 Android.Locations.Location location = await LocationServices.GetFusedLocationProviderClient(this).GetLastLocationAsync();
-                if (location == null)
+                if (location != null)
                 {
-                    SetErrorMessage("Your location is not known: please enter a Fringe venue number or a postcode.");
-                    return;
+                    ThisApp.loc_latitude = lat = location.Latitude;
+                    ThisApp.loc_longitude = lon = location.Longitude;
                 }
-                ThisApp.loc_latitude = location.Latitude;
-                ThisApp.loc_longitude = location.Longitude;
-                OpenTrail(dte, location.Latitude, location.Longitude);
             }
             catch
             {
-                SetErrorMessage("Your location is not known: please enter a Fringe venue number or a postcode.");
             }
+            // An unknown location (-999) makes the nearby list offer to enter a venue number or a
+            // postcode instead.
+            OpenTrail(dte, lat, lon);
         }
 
         protected void OpenTrail(DateTime dte, double lat, double lon)

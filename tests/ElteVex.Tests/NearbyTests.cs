@@ -42,6 +42,21 @@ namespace ElteVex.Tests
         }
 
         [Fact]
+        public void WithoutALocationTheNearbyListTakesAVenueNumberOrPostcode()
+        {
+            using (var app = SignedIn())
+            {
+                app.Pick("tableMenu", "Fringe Trail");
+                string screen = app.Do("type txtDate 12/08/2020", "type txtTime 16:50", "tap cmdStart");
+                Assert.Contains("[0] Cannot Detect Location | Click to enter Venue Number or Postcode | NOLOCATION", screen);
+                Assert.Contains("dialog: Enter Location", app.Do("item viewCal 0"));
+                screen = app.Do("type dialog eh1 1jw", "dialog OK");
+                Assert.Contains("[0] EH1 1JW - The Vaults Theatre | 0 mins away | VENUEHEADER", screen);
+                Assert.Contains("Ghost Tours of the Old Town", screen);
+            }
+        }
+
+        [Fact]
         public void FringeTrailListsShowsNearbyAndCarriesOnAfterAConfirmedOne()
         {
             using (var app = SignedIn())
