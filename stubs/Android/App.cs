@@ -20,8 +20,6 @@ namespace Android.App
 
     public enum Result
     {
-        Canceled = 0,
-        Ok = -1
     }
 
     public class Application : ContextWrapper
@@ -111,7 +109,7 @@ namespace Android.App
             Phone.Device.Post(() => Phone.Device.Launch(intent));
         }
 
-        public virtual void Finish()
+        public void Finish()
         {
             Phone.Device.Post(() => Phone.Device.Remove(this));
         }
@@ -138,18 +136,9 @@ namespace Android.App
     public class AlertDialog : Java.Lang.Object
     {
         internal Activity Owner;
-        internal string Title = "", Message = "";
+        internal string Title, Message;
         internal View View;
         internal readonly List<KeyValuePair<string, EventHandler<DialogClickEventArgs>>> Buttons = new List<KeyValuePair<string, EventHandler<DialogClickEventArgs>>>();
-        internal readonly List<int> Which = new List<int>();
-
-        public void Show()
-        {
-            Phone.Device.Post(() =>
-            {
-                if (!Phone.Device.Dialogs.Contains(this)) Phone.Device.Dialogs.Add(this);
-            });
-        }
 
         public class Builder : Java.Lang.Object
         {
@@ -160,22 +149,21 @@ namespace Android.App
                 dialog.Owner = context as Activity;
             }
 
-            public Builder SetTitle(string title) { dialog.Title = title ?? ""; return this; }
-            public Builder SetMessage(string message) { dialog.Message = message ?? ""; return this; }
+            public Builder SetTitle(string title) { dialog.Title = title; return this; }
+            public Builder SetMessage(string message) { dialog.Message = message; return this; }
             public Builder SetView(View view) { dialog.View = view; return this; }
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(text, handler, -1); }
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(text, handler, -2); }
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(text, handler); }
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(text, handler); }
 
-            Builder Button(string text, EventHandler<DialogClickEventArgs> handler, int which)
+            Builder Button(string text, EventHandler<DialogClickEventArgs> handler)
             {
                 dialog.Buttons.Add(new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text, handler));
-                dialog.Which.Add(which);
                 return this;
             }
 
             public AlertDialog Show()
             {
-                dialog.Show();
+                Phone.Device.Post(() => Phone.Device.Dialogs.Add(dialog));
                 return dialog;
             }
         }
@@ -197,7 +185,7 @@ namespace Android.App
         public T FindFragmentById<T>(int id) where T : Fragment
         {
             var holder = activity.FindViewById<Phone.FragmentView>(id);
-            return holder == null ? null : (T)holder.Fragment;
+            return holder == null ? null : (T)(Fragment)holder.Fragment;
         }
     }
 }

@@ -155,7 +155,7 @@ namespace Phone
                         Device.Post(() =>
                         {
                             Device.Dialogs.Remove(d);
-                            d.Buttons[i].Value?.Invoke(d, new DialogClickEventArgs(d.Which[i]));
+                            d.Buttons[i].Value?.Invoke(d, new DialogClickEventArgs());
                         });
                         return null;
                     }
@@ -165,7 +165,7 @@ namespace Phone
                     return null;
                 case "facebook":
                     if (words.Length < 4) return "error: usage: facebook FIRST LAST EMAIL";
-                    Xamarin.Facebook.ProfileTracker.SetCurrent(new Xamarin.Facebook.AccessToken("fb" + Math.Abs(words[3].GetHashCode()), words[3]), new Xamarin.Facebook.Profile(words[1], words[2]));
+                    Xamarin.Facebook.ProfileTracker.SetCurrent(new Xamarin.Facebook.AccessToken(words[3]), new Xamarin.Facebook.Profile(words[1], words[2]));
                     return null;
                 default:
                     return "error: unknown command: " + verb;
@@ -269,8 +269,8 @@ namespace Phone
                     }
                 }
                 var holder = v as FragmentView;
-                if (holder != null && holder.Fragment is Android.Gms.Maps.MapFragment)
-                    foreach (var m in ((Android.Gms.Maps.MapFragment)holder.Fragment).Map.Markers)
+                if (holder != null)
+                    foreach (var m in holder.Fragment.Map.Markers)
                         sb.AppendLine("  marker: " + OneLine(m.Title) + " | " + OneLine(m.Snippet) + " | " + Number(m.Position.Latitude) + "," + Number(m.Position.Longitude));
             }
             var group = v as ViewGroup;
@@ -308,9 +308,9 @@ namespace Phone
             }
             if (v is ListView) return ": " + ((ListView)v).Rows.Count + " rows";
             var holder = v as FragmentView;
-            if (holder != null && holder.Fragment is Android.Gms.Maps.MapFragment)
+            if (holder != null)
             {
-                var camera = ((Android.Gms.Maps.MapFragment)holder.Fragment).Map.Camera;
+                var camera = holder.Fragment.Map.Camera;
                 return ": " + (camera == null ? "no camera" : "camera " + Number(camera.Target.Latitude) + "," + Number(camera.Target.Longitude) + " zoom " + Number(camera.Zoom));
             }
             return "";

@@ -48,12 +48,6 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which)
-        {
-            Which = which;
-        }
-
-        public int Which { get; }
     }
 
     public sealed class ContentValues : Java.Lang.Object
@@ -63,7 +57,7 @@ namespace Android.Content
         public void Put(string key, string value) { Values[key] = value; }
         public void Put(string key, int value) { Values[key] = value; }
         public void Put(string key, long value) { Values[key] = value; }
-        public void Put(string key, bool value) { Values[key] = value; }
+        public void Put(string key, bool value) { Values[key] = value ? 1 : 0; }
     }
 
     public class ContentResolver : Java.Lang.Object

@@ -15,7 +15,7 @@ namespace Android.Database
         long GetLong(int columnIndex);
     }
 
-    /// <summary>Starts before the first row; reading outside the rows throws, as on a phone.</summary>
+    /// <summary>Starts before the first row.</summary>
     public class MatrixCursor : Java.Lang.Object, ICursor
     {
         readonly List<object[]> rows;
@@ -38,25 +38,16 @@ namespace Android.Database
             return this.position >= 0 && this.position < rows.Count;
         }
 
-        object Get(int column)
-        {
-            if (position < 0 || position >= rows.Count)
-                throw new IndexOutOfRangeException("Index " + position + " requested, with a size of " + rows.Count);
-            return rows[position][column];
-        }
-
         public string GetString(int columnIndex)
         {
-            object v = Get(columnIndex);
-            return v is bool ? ((bool)v ? "1" : "0") : v?.ToString();
+            return rows[position][columnIndex]?.ToString();
         }
 
         public int GetInt(int columnIndex) { return (int)GetLong(columnIndex); }
 
         public long GetLong(int columnIndex)
         {
-            object v = Get(columnIndex);
-            return v == null ? 0 : v is bool ? ((bool)v ? 1 : 0) : Convert.ToInt64(v);
+            return Convert.ToInt64(rows[position][columnIndex]);
         }
     }
 }

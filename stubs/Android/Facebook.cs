@@ -18,7 +18,6 @@ namespace Xamarin.Facebook
 
     public class FacebookException : Java.Lang.Exception
     {
-        public FacebookException(string message) : base(message) { }
     }
 
     public interface IFacebookCallback
@@ -53,13 +52,12 @@ namespace Xamarin.Facebook
     {
         public static AccessToken CurrentAccessToken { get; set; }
 
-        internal AccessToken(string userId, string email)
+        internal AccessToken(string email)
         {
-            UserId = userId;
             Email = email;
         }
 
-        internal readonly string UserId, Email;
+        internal readonly string Email;
     }
 
     public sealed class Profile : Java.Lang.Object
@@ -131,7 +129,7 @@ namespace Xamarin.Facebook
             JSONObject json = null;
             Profile profile = Profile.CurrentProfile;
             if (token != null && token == AccessToken.CurrentAccessToken && profile != null)
-                json = new JSONObject().Put("id", token.UserId).Put("first_name", profile.FirstName).Put("last_name", profile.LastName).Put("email", token.Email);
+                json = new JSONObject().Put("first_name", profile.FirstName).Put("last_name", profile.LastName).Put("email", token.Email);
             Phone.Device.Post(() => callback.OnCompleted(json, new GraphResponse()));
         }
 
@@ -139,14 +137,6 @@ namespace Xamarin.Facebook
         {
             void OnCompleted(JSONObject @object, GraphResponse response);
         }
-    }
-}
-
-namespace Xamarin.Facebook.Login
-{
-    /// <summary>The app only imports this namespace.</summary>
-    public class LoginManager : Java.Lang.Object
-    {
     }
 }
 

@@ -77,17 +77,7 @@ namespace Android.Gms.Location
 
     public class LocationResult : Java.Lang.Object
     {
-        public static LocationResult Create(IList<Android.Locations.Location> locations)
-        {
-            return new LocationResult { Locations = locations };
-        }
-
-        public IList<Android.Locations.Location> Locations { get; private set; }
-
-        public Android.Locations.Location LastLocation
-        {
-            get { return Locations.Count == 0 ? null : Locations[Locations.Count - 1]; }
-        }
+        public Android.Locations.Location LastLocation { get; internal set; }
     }
 }
 
@@ -126,11 +116,6 @@ namespace Android.Gms.Maps
         public void MoveCamera(CameraUpdate update)
         {
             Camera = update;
-        }
-
-        public void Clear()
-        {
-            Markers.Clear();
         }
     }
 

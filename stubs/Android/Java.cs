@@ -9,7 +9,6 @@ namespace Java.Lang
 
     public class Exception : System.Exception
     {
-        public Exception(string message) : base(message) { }
     }
 
     public interface IRunnable
@@ -39,15 +38,9 @@ namespace Java.Util
     {
         internal TimeZoneInfo info;
 
-        /// <summary>An id the machine does not know gives GMT, as in Java.</summary>
         public static TimeZone GetTimeZone(string id)
         {
-            TimeZoneInfo tz = TimeZoneInfo.Utc;
-            if (id != "UTC" && id != "GMT")
-            {
-                try { tz = TimeZoneInfo.FindSystemTimeZoneById(id); } catch { }
-            }
-            return new TimeZone { info = tz };
+            return new TimeZone { info = id == "UTC" ? TimeZoneInfo.Utc : TimeZoneInfo.FindSystemTimeZoneById(id) };
         }
     }
 

@@ -5,10 +5,8 @@ namespace Android.Locations
     {
         public Location(string provider)
         {
-            Provider = provider;
         }
 
-        public string Provider { get; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
     }

@@ -22,7 +22,6 @@ namespace Android.Net
             {
                 string rest = text.Substring(text.IndexOf("://") + 3);
                 int slash = rest.IndexOf('/'), query = rest.IndexOf('?');
-                if (slash < 0) return "";
                 return query < 0 ? rest.Substring(slash) : rest.Substring(slash, query - slash);
             }
         }
@@ -30,11 +29,6 @@ namespace Android.Net
         public Builder BuildUpon()
         {
             return new Builder(text);
-        }
-
-        public override string ToString()
-        {
-            return text;
         }
 
         public class Builder : Java.Lang.Object
@@ -48,7 +42,7 @@ namespace Android.Net
 
             public Builder AppendQueryParameter(string key, string value)
             {
-                text += (text.Contains("?") ? "&" : "?") + System.Uri.EscapeDataString(key) + "=" + System.Uri.EscapeDataString(value);
+                text += (text.Contains("?") ? "&" : "?") + key + "=" + value;
                 return this;
             }
 

@@ -223,7 +223,7 @@ namespace Phone
             LastLocation = location;
             lock (LocationCallbacks)
                 foreach (var callback in LocationCallbacks)
-                    Post(() => callback.OnLocationResult(Android.Gms.Location.LocationResult.Create(new List<Android.Locations.Location> { location })));
+                    Post(() => callback.OnLocationResult(new Android.Gms.Location.LocationResult { LastLocation = location }));
         }
 
         internal static View Inflate(int layoutId, Context context)
@@ -237,7 +237,7 @@ namespace Phone
             return Build(doc.DocumentElement, context);
         }
 
-        /// <summary>One view for the element by its tag, with its id, text, visibility and checked state.</summary>
+        /// <summary>One view for the element by its tag, with its id, text and visibility.</summary>
         static View Build(XmlElement e, Context context)
         {
             View view;
@@ -256,22 +256,17 @@ namespace Phone
                 case "Toolbar": view = new Toolbar(context); break;
                 case "WebView": view = new Android.Webkit.WebView(context); break;
                 case "com.facebook.login.widget.LoginButton": view = new Xamarin.Facebook.Login.Widget.LoginButton(context); break;
-                case "fragment":
-                    string cls = e.HasAttribute("class") ? e.GetAttribute("class") : e.GetAttribute("name", AndroidNs);
-                    view = new FragmentView(context, cls.EndsWith(".MapFragment") ? new Android.Gms.Maps.MapFragment() : new Fragment());
-                    break;
+                case "fragment": view = new FragmentView(context, new Android.Gms.Maps.MapFragment()); break;
                 default: view = new ViewGroup(context); break;
             }
             string id = e.GetAttribute("id", AndroidNs);
             int value;
-            if (id.Contains("/") && Ids.TryGetValue(id.Substring(id.IndexOf('/') + 1), out value))
+            if (Ids.TryGetValue(id.Substring(id.IndexOf('/') + 1), out value))
                 view.Id = value;
             if (view is TextView && e.HasAttribute("text", AndroidNs))
                 ((TextView)view).Text = e.GetAttribute("text", AndroidNs);
-            string visibility = e.GetAttribute("visibility", AndroidNs);
-            view.Visibility = visibility == "gone" ? ViewStates.Gone : visibility == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
-            if (view is CompoundButton)
-                ((CompoundButton)view).Checked = e.GetAttribute("checked", AndroidNs) == "true";
+            if (e.GetAttribute("visibility", AndroidNs) == "gone")
+                view.Visibility = ViewStates.Gone;
             foreach (XmlNode child in e.ChildNodes)
                 if (child is XmlElement && view is ViewGroup)
                     ((ViewGroup)view).AddView(Build((XmlElement)child, context));
@@ -286,33 +281,14 @@ namespace Phone
         {
             Device.Post(() => d(state));
         }
-
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Device.OnUiThread)
-            {
-                d(state);
-                return;
-            }
-            using (var done = new ManualResetEventSlim())
-            {
-                Device.Post(() => { try { d(state); } finally { done.Set(); } });
-                done.Wait();
-            }
-        }
-
-        public override SynchronizationContext CreateCopy()
-        {
-            return this;
-        }
     }
 
-    /// <summary>The place of a layout's &lt;fragment&gt;, holding the fragment.</summary>
+    /// <summary>The place of a layout's &lt;fragment&gt; (the map), holding the fragment.</summary>
     internal class FragmentView : View
     {
-        internal readonly Fragment Fragment;
+        internal readonly Android.Gms.Maps.MapFragment Fragment;
 
-        internal FragmentView(Context context, Fragment fragment) : base(context)
+        internal FragmentView(Context context, Android.Gms.Maps.MapFragment fragment) : base(context)
         {
             Fragment = fragment;
         }

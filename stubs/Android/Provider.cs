@@ -70,11 +70,7 @@ namespace Android.Provider
 
         static List<Dictionary<string, object>> Table(Android.Net.Uri uri)
         {
-            string name = uri.Path.Trim('/').Split('/')[0];
-            List<Dictionary<string, object>> table;
-            if (!tables.TryGetValue(name, out table))
-                throw new ArgumentException("Unknown URI " + uri);
-            return table;
+            return tables[uri.Path.Trim('/').Split('/')[0]];
         }
 
         internal static Android.Net.Uri Insert(Android.Net.Uri uri, Dictionary<string, object> values)
@@ -83,7 +79,7 @@ namespace Android.Provider
             {
                 var row = new Dictionary<string, object> { { "_id", next_id++ } };
                 foreach (var kv in values)
-                    if (kv.Key != "_id") row[kv.Key] = kv.Value;
+                    row[kv.Key] = kv.Value;
                 Table(uri).Add(row);
                 return Android.Net.Uri.Parse("content://com.android.calendar/" + uri.Path.Trim('/').Split('/')[0] + "/" + row["_id"]);
             }
@@ -108,10 +104,10 @@ namespace Android.Provider
 
         static string Text(object v)
         {
-            return v is bool ? ((bool)v ? "1" : "0") : Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
+            return Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Sort order "column ASC" or "column DESC", numbers compared as numbers.</summary>
+        /// <summary>Sort order "column ASC" or none.</summary>
         internal static ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] args, string sortOrder)
         {
             lock (gate)
@@ -119,30 +115,17 @@ namespace Android.Provider
                 var rows = Table(uri).Where(r => Matches(r, selection, args)).ToList();
                 if (!string.IsNullOrEmpty(sortOrder))
                 {
-                    string[] parts = sortOrder.Trim().Split(' ');
-                    Comparison<Dictionary<string, object>> cmp = (a, b) => Compare(a.ContainsKey(parts[0]) ? a[parts[0]] : null, b.ContainsKey(parts[0]) ? b[parts[0]] : null);
-                    rows = rows.OrderBy(r => r, Comparer<Dictionary<string, object>>.Create(cmp)).ToList();
-                    if (parts.Length > 1 && parts[1].ToUpper() == "DESC") rows.Reverse();
+                    string column = sortOrder.Split(' ')[0];
+                    rows = rows.OrderBy(r => r.ContainsKey(column) ? r[column] : null).ToList();
                 }
                 var result = new List<object[]>();
                 foreach (var r in rows)
-                {
-                    string[] cols = projection ?? r.Keys.ToArray();
-                    result.Add(cols.Select(c => r.ContainsKey(c) ? r[c] : null).ToArray());
-                }
+                    result.Add(projection.Select(c => r.ContainsKey(c) ? r[c] : null).ToArray());
                 return new MatrixCursor(result);
             }
         }
 
-        static int Compare(object a, object b)
-        {
-            if (a == null || b == null) return (a == null ? 0 : 1) - (b == null ? 0 : 1);
-            double x, y;
-            if (double.TryParse(Text(a), out x) && double.TryParse(Text(b), out y)) return x.CompareTo(y);
-            return string.CompareOrdinal(Text(a), Text(b));
-        }
-
-        /// <summary>Every row of both tables, one a line; times in milliseconds also shown in UTC.</summary>
+        /// <summary>Every row of both tables, one a line.</summary>
         internal static string Print()
         {
             var sb = new StringBuilder();
@@ -152,17 +135,10 @@ namespace Android.Provider
                 {
                     sb.AppendLine(name + ": " + tables[name].Count);
                     foreach (var row in tables[name])
-                        sb.AppendLine("  " + string.Join(" | ", row.Select(kv => kv.Key + "=" + Show(kv.Key, kv.Value))));
+                        sb.AppendLine("  " + string.Join(" | ", row.Select(kv => kv.Key + "=" + Text(kv.Value))));
                 }
             }
             return sb.ToString().TrimEnd('\n', '\r');
-        }
-
-        static string Show(string column, object value)
-        {
-            if ((column == "dtstart" || column == "dtend") && value is long)
-                return value + " (" + new DateTime(1970, 1, 1).AddMilliseconds((long)value).ToString("yyyy-MM-dd HH:mm:ss") + " UTC)";
-            return Text(value);
         }
     }
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace Android.Runtime
 {
-    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+    [AttributeUsage(AttributeTargets.Parameter)]
     public class GeneratedEnumAttribute : Attribute
     {
     }

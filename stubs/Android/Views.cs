@@ -20,10 +20,8 @@ namespace Android.Views
 
         public View(Context context)
         {
-            Context = context;
         }
 
-        public Context Context { get; }
         public int Id { get; set; } = NoId;
         public ViewStates Visibility { get; set; }
         internal ViewGroup ParentGroup;
@@ -57,17 +55,14 @@ namespace Android.Views
         {
         }
 
-        internal virtual bool PerformClick()
+        internal virtual void PerformClick()
         {
             Click?.Invoke(this, EventArgs.Empty);
-            return Click != null;
         }
 
-        internal bool DispatchKey(KeyEvent e)
+        internal void DispatchKey(KeyEvent e)
         {
-            var args = new KeyEventArgs(true, e.KeyCode, e);
-            KeyPress?.Invoke(this, args);
-            return KeyPress != null && args.Handled;
+            KeyPress?.Invoke(this, new KeyEventArgs(true, e.KeyCode, e));
         }
 
         public class KeyEventArgs : EventArgs
@@ -120,9 +115,7 @@ namespace Android.Views
 
         public View Inflate(int resource, ViewGroup root)
         {
-            View view = Phone.Device.Inflate(resource, context);
-            root?.AddView(view);
-            return view;
+            return Phone.Device.Inflate(resource, context);
         }
     }
 
@@ -168,9 +161,9 @@ namespace Android.Views
 
     public sealed class MotionEvent : Java.Lang.Object
     {
-        public MotionEventActions Action { get; internal set; }
-        public float RawX { get; internal set; }
-        public float RawY { get; internal set; }
+        public MotionEventActions Action { get; }
+        public float RawX { get; }
+        public float RawY { get; }
     }
 
     public enum KeyEventActions
@@ -200,7 +193,6 @@ namespace Android.Views.InputMethods
 {
     public enum HideSoftInputFlags
     {
-        None = 0
     }
 
     /// <summary>There is no on-screen keyboard here, so hiding it does nothing.</summary>

@@ -66,10 +66,10 @@ namespace Android.Widget
         }
 
         /// <summary>A tap toggles the box, then the click listeners run.</summary>
-        internal override bool PerformClick()
+        internal override void PerformClick()
         {
             Checked = !Checked;
-            return base.PerformClick();
+            base.PerformClick();
         }
 
         public class CheckedChangeEventArgs : EventArgs
@@ -123,7 +123,7 @@ namespace Android.Widget
 
         public void SetQuery(string query, bool submit)
         {
-            Query = query ?? "";
+            Query = query;
             if (submit)
                 QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs());
         }
@@ -147,10 +147,7 @@ namespace Android.Widget
         }
 
         /// <summary>The row's own object, for the screen print.</summary>
-        internal virtual object ItemAt(int position)
-        {
-            return null;
-        }
+        internal abstract object ItemAt(int position);
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
