@@ -251,6 +251,14 @@ namespace ElteVex.Tests
                 screen = app.Pick("tableMenu", "My Wishlist");
                 Assert.DoesNotContain("No Strings Attached", screen);
                 Assert.Contains("Hamlet in Half an Hour", screen);
+
+                app.Do("back");
+                Book(app, "No Strings Attached", "Mon 10/08");
+                app.Pick("tableMenu", "Log Out");
+                screen = app.Logon(email, "secret1");
+                Assert.Contains("No Strings Attached | 10/08 to 12:00 | CANCELLED", screen);
+                app.Do("tap btnRemoveAll", "back");
+                Assert.DoesNotContain("FINISHEDSHOWS", app.Pick("tableMenu", "My Schedule"));
             }
         }
 
