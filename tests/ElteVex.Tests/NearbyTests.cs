@@ -71,6 +71,10 @@ namespace ElteVex.Tests
 
                 screen = app.Do("menu Time+");
                 Assert.Contains("shows in next 40 mins within 5 mins walk", screen);
+                screen = app.Pick("viewCal", "VENUEHEADER");
+                Assert.StartsWith("[VenueViewController] Venue", screen);
+                Assert.Contains("lblVenueName: The Vaults Theatre", screen);
+                app.Do("back");
 
                 app.Pick("viewCal", "Ghost Tours");
                 app.Do("tap cmdConfirm");
