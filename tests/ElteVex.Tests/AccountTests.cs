@@ -15,11 +15,6 @@ namespace ElteVex.Tests
             this.service = service;
         }
 
-        static string NewEmail()
-        {
-            return "u" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
-        }
-
         [Fact]
         public void StartShowsTheGuestMenuThenThePersonalOneOnceSignedIn()
         {
@@ -70,7 +65,7 @@ namespace ElteVex.Tests
                 app.Do("type txtEmail test@example.com", "type txtName Robin", "type txtPassword1 a1", "type txtPassword2 a1");
                 Assert.Contains("toast: You must agree to the terms", app.Do("tap cmdRegister"));
                 Assert.Contains("toast: This e-mail address is already registered.", app.Do("tap chkAgree", "tap cmdRegister"));
-                app.Do("type txtEmail " + NewEmail(), "type txtPassword2 b2");
+                app.Do("type txtEmail " + App.NewEmail(), "type txtPassword2 b2");
                 Assert.Contains("toast: The passwords do not match.", app.Do("tap cmdRegister"));
 
                 string screen = app.Do("type txtPassword2 a1", "tap cmdRegister");
@@ -100,7 +95,7 @@ namespace ElteVex.Tests
         [Fact]
         public void FacebookSignInRegistersThenLogsOnTheAccount()
         {
-            string email = NewEmail();
+            string email = App.NewEmail();
             using (var app = new App())
             {
                 app.Pick("tableMenu", "Logon / Register");
@@ -135,10 +130,8 @@ namespace ElteVex.Tests
         [Fact]
         public void ASessionThatTheServerEndedSignsOutBackToTheMainMenu()
         {
-            using (var app = new App())
+            using (var app = App.SignedIn())
             {
-                app.Register(NewEmail());
-                app.Do("tap cmdSave");
                 service.StartService();
                 string screen = app.Pick("tableMenu", "My Schedule");
                 Assert.StartsWith("[MainActivity]", screen);

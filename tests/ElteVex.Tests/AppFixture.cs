@@ -82,6 +82,21 @@ namespace ElteVex.Tests
             Screen = Phone.Screen();
         }
 
+        /// <summary>An e-mail address that no account has yet.</summary>
+        public static string NewEmail()
+        {
+            return "u" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
+        }
+
+        /// <summary>A new account, signed in, back on the main menu.</summary>
+        public static App SignedIn()
+        {
+            var app = new App();
+            app.Register(NewEmail());
+            app.Do("tap cmdSave");
+            return app;
+        }
+
         /// <summary>Runs each command in turn and returns the last screen.</summary>
         public string Do(params string[] commands)
         {

@@ -12,14 +12,6 @@ namespace ElteVex.Tests
         {
         }
 
-        static App SignedIn()
-        {
-            var app = new App();
-            app.Register("n" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com");
-            app.Do("tap cmdSave");
-            return app;
-        }
-
         [Fact]
         public void NearbyShowsAskForTheLocationAndAreOnlyAvailableDuringTheFringe()
         {
@@ -44,7 +36,7 @@ namespace ElteVex.Tests
         [Fact]
         public void WithoutALocationTheNearbyListTakesAVenueNumberOrPostcode()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 app.Pick("tableMenu", "Fringe Trail");
                 string screen = app.Do("type txtDate 12/08/2020", "type txtTime 16:50", "tap cmdStart");
@@ -59,7 +51,7 @@ namespace ElteVex.Tests
         [Fact]
         public void FringeTrailListsShowsNearbyAndCarriesOnAfterAConfirmedOne()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 app.Pick("tableMenu", "Fringe Trail");
                 Assert.Contains("toast: Unknown place", app.Do("type txtDate 12/08/2020", "type txtTime 16:50", "type txtPlace ZZ9 9ZZ", "tap cmdStart"));
@@ -89,7 +81,7 @@ namespace ElteVex.Tests
         [Fact]
         public void RecommendationsListScoredShowsShowMoreAndAddThemAllToTheWishList()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 app.Pick("tableMenu", "Recommendations!");
                 string screen = app.Do("type txtKeywords comedy", "tap cmdRecommendations");

@@ -13,15 +13,6 @@ namespace ElteVex.Tests
         {
         }
 
-        /// <summary>A new account, signed in, back on the main menu.</summary>
-        static App SignedIn()
-        {
-            var app = new App();
-            app.Register("s" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com");
-            app.Do("tap cmdSave");
-            return app;
-        }
-
         static string AddToWishList(App app, string title, string rating)
         {
             app.OpenShow(title);
@@ -48,7 +39,7 @@ namespace ElteVex.Tests
         [Fact]
         public void WishListRatingAndLongShowPartAreStoredAndComeBack()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 app.OpenShow("The Long Night");
                 app.Do("tap chkWishList", "type txtRating 80", "tap chkPartShow", "item lstWhichPart 4", "type txtLengthMins 60", "type txtStartingAt 18:00");
@@ -68,7 +59,7 @@ namespace ElteVex.Tests
         [Fact]
         public void MyWishListListsItsShowsAndTheOnesNotScheduled()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 AddToWishList(app, "Hamlet in Half an Hour", "90");
                 AddToWishList(app, "Jazz on the Mile", "50");
@@ -94,7 +85,7 @@ namespace ElteVex.Tests
                 app.OpenShow("Hamlet in Half an Hour");
                 Assert.Contains("lblTotals: 25 performances", app.Do("tap cmdCalendar"));
             }
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 app.OpenShow("Hamlet in Half an Hour");
                 string screen = app.Do("tap cmdCalendar");
@@ -115,7 +106,7 @@ namespace ElteVex.Tests
         [Fact]
         public void CalculateFillsTheScheduleFromTheWishListAndIgnoreTakesAPerformanceOut()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 AddToWishList(app, "Hamlet in Half an Hour", "90");
                 AddToWishList(app, "Jazz on the Mile", "50");
@@ -143,7 +134,7 @@ namespace ElteVex.Tests
         [Fact]
         public void OverlappingBookingsAreMarkedOnTheSchedule()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 Book(app, "The Long Night", "Sat 08/08");
                 Book(app, "Robots Don't Cry", "Sat 08/08");
@@ -157,7 +148,7 @@ namespace ElteVex.Tests
         [Fact]
         public void AnEarlyHoursPerformanceIsListedUnderThePreviousDay()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 app.OpenShow("Midnight Ballet");
                 string screen = app.Do("tap cmdCalendar");
@@ -175,7 +166,7 @@ namespace ElteVex.Tests
         [Fact]
         public void ACalendarItemIsAddedEditedShownOnTheDayMapAndDeleted()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 Book(app, "Hamlet in Half an Hour", "Mon 10/08");
                 Schedule(app);
@@ -206,7 +197,7 @@ namespace ElteVex.Tests
         [Fact]
         public void SyncPutsTheScheduleInASyvaTecPhoneCalendarWithoutDuplicates()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 Book(app, "Hamlet in Half an Hour", "Mon 10/08");
                 Book(app, "Jazz on the Mile", "Mon 10/08");
@@ -230,7 +221,7 @@ namespace ElteVex.Tests
         [Fact]
         public void LogOnListsCancelledShowsOnTheWishListAndRemoveAllClearsThem()
         {
-            string email = "c" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
+            string email = App.NewEmail();
             using (var app = new App())
             {
                 app.Register(email);
@@ -265,7 +256,7 @@ namespace ElteVex.Tests
         [Fact]
         public void MyDetailsRefuseBadValuesAndSaveGoodOnes()
         {
-            using (var app = SignedIn())
+            using (var app = App.SignedIn())
             {
                 string screen = app.Pick("tableMenu", "My Details");
                 Assert.Contains("txtFrom: \"07/08/2020\"", screen);
