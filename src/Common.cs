@@ -106,7 +106,8 @@ namespace ElteVex
 
         public string RemoveHTMLTags(string text)
         {
-            return System.Net.WebUtility.HtmlDecode(Regex.Replace(text ?? "", "<[^>]*>", ""));
+            string breaks = Regex.Replace(text ?? "", @"<br\s*/?>|</p>", "\n", RegexOptions.IgnoreCase);
+            return System.Net.WebUtility.HtmlDecode(Regex.Replace(breaks, "<[^>]*>", "")).Trim();
         }
 
         public string RestrictToChars(string text, int n)

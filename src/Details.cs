@@ -191,6 +191,7 @@ namespace ElteVex
                             new Common().HandleLoggedOffByServer(this, uiv);
                             return;
                         }
+                        ThisApp.username = user.name;
                         uiv.Visibility = ViewStates.Gone;
                         Finish();
                     });

@@ -241,9 +241,9 @@ namespace ElteVex
 			Common commonutils = new Common();
 			try
 			{
-				commonutils.RemoveLogonDetails();
 				if (chkAutoFacebookOn && !auto_fb_logon)
 				{
+					commonutils.RemoveLogonDetails();
 					commonutils.StoreLogonDetails("AutoFacebook", "Y");
 				}
 			}
@@ -326,6 +326,12 @@ namespace ElteVex
                     }
 				});
 			}
+		}
+
+		protected override void OnDestroy()
+		{
+			mprofileTracker.StopTracking();
+			base.OnDestroy();
 		}
 
 		protected override void OnResume()

@@ -813,7 +813,7 @@ namespace ElteVex
                         cmdIgnore.Text = "Remove Ignored";
 
                         Confirm.Visibility = ViewStates.Gone;
-                        cmdIgnore.Visibility = ViewStates.Gone;
+                        cmdIgnore.Visibility = ViewStates.Visible;
                     }
                     else if (g_status.Contains("DISABLED"))
                     {

@@ -47,6 +47,7 @@ namespace Android.App
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnResume() { }
+        protected virtual void OnDestroy() { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public virtual bool OnCreateOptionsMenu(IMenu menu) { return true; }
         public virtual bool OnOptionsItemSelected(IMenuItem item) { return false; }
@@ -69,6 +70,11 @@ namespace Android.App
         internal void PhoneResume()
         {
             OnResume();
+        }
+
+        internal void PhoneDestroy()
+        {
+            OnDestroy();
         }
 
         internal void PhoneBuildMenu()

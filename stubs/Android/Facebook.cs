@@ -1,7 +1,9 @@
 // Stand-in for the Facebook SDK (Xamarin.Facebook): no account is signed in until the console
 // phone's "facebook FIRST LAST EMAIL" command; the profile trackers are then told, and a "me"
-// graph request answers with that account's first_name, last_name and email.
+// graph request answers with that account's first_name, last_name and email. As the SDK does, it
+// keeps the account between starts of the app, in a file of the phone's storage folder.
 using System.Collections.Generic;
+using System.IO;
 using Android.Content;
 using Org.Json;
 
@@ -88,9 +90,27 @@ namespace Xamarin.Facebook
                 if (!Started.Contains(this)) Started.Add(this);
         }
 
-        /// <summary>Signs an account in and tells the trackers.</summary>
+        public void StopTracking()
+        {
+            lock (Started) Started.Remove(this);
+        }
+
+        /// <summary>"FIRST\tLAST\tEMAIL" of the signed-in account.</summary>
+        static string FilePath { get { return Path.Combine(Phone.Device.StorageDir, "facebook_account.txt"); } }
+
+        /// <summary>At the app's start: the account kept from before, if any, with no tracker started yet.</summary>
+        internal static void Restore()
+        {
+            string[] f = File.Exists(FilePath) ? File.ReadAllText(FilePath).Split('\t') : null;
+            AccessToken.CurrentAccessToken = f == null ? null : new AccessToken(f[2]);
+            Profile.CurrentProfile = f == null ? null : new Profile(f[0], f[1]);
+            lock (Started) Started.Clear();
+        }
+
+        /// <summary>Signs an account in, keeps it for the next start, and tells the trackers.</summary>
         internal static void SetCurrent(AccessToken token, Profile profile)
         {
+            File.WriteAllText(FilePath, profile.FirstName + "\t" + profile.LastName + "\t" + token.Email);
             Profile old = Profile.CurrentProfile;
             AccessToken.CurrentAccessToken = token;
             Profile.CurrentProfile = profile;

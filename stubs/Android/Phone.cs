@@ -40,7 +40,7 @@ namespace Phone
 
         internal static bool OnUiThread { get { return Thread.CurrentThread == ui; } }
 
-        /// <summary>Sets the phone up afresh for the app: nothing granted, no location, no Facebook account, empty calendars.</summary>
+        /// <summary>Sets the phone up afresh for the app: nothing granted, no location, empty calendars; a Facebook account only as kept in the storage folder.</summary>
         internal static void Start(Assembly app, string storageDir)
         {
             Stop();
@@ -58,9 +58,7 @@ namespace Phone
             LastLocation = null;
             lock (LocationCallbacks) LocationCallbacks.Clear();
             Android.Provider.CalendarProvider.Reset();
-            Xamarin.Facebook.AccessToken.CurrentAccessToken = null;
-            Xamarin.Facebook.Profile.CurrentProfile = null;
-            lock (Xamarin.Facebook.ProfileTracker.Started) Xamarin.Facebook.ProfileTracker.Started.Clear();
+            Xamarin.Facebook.ProfileTracker.Restore();
             baseline_busy = int.MaxValue;
             for (int i = 0; i < 10; i++, Thread.Sleep(5))
                 baseline_busy = Math.Min(baseline_busy, BusyWorkers());
@@ -186,7 +184,7 @@ namespace Phone
             activity.PhoneCreate();
         }
 
-        /// <summary>Pops a finished activity; when it was on top, the one below resumes.</summary>
+        /// <summary>Pops a finished activity; when it was on top, the one below resumes; then the finished one is destroyed.</summary>
         internal static void Remove(Activity activity)
         {
             int i = Stack.IndexOf(activity);
@@ -195,6 +193,7 @@ namespace Phone
             Dialogs.RemoveAll(d => d.Owner == activity);
             if (i == Stack.Count && Stack.Count > 0)
                 Stack[Stack.Count - 1].PhoneResume();
+            activity.PhoneDestroy();
         }
 
         internal static bool IsGranted(string permission)

@@ -76,6 +76,8 @@ namespace FringeStub
         static int N(string s) { int n; return int.TryParse((s ?? "").Trim(), out n) ? n : -1; }
         static string Key(string postcode) { return (postcode ?? "").Replace(" ", "").ToUpper(); }
         static User U(string token) { User u; sessions.TryGetValue(token ?? "", out u); return u; }
+        // A token in the form this service issues that it no longer knows: the session has ended.
+        static bool Ended(string token) { Guid g; return U(token) == null && Guid.TryParseExact(token ?? "", "N", out g); }
         static Show ShowOf(int no) { return shows.Find(s => s.no == no); }
         static Venue VenueOf(Show s) { return venues[s.venue]; }
         static string PerfStatus(User u, int perf) { return u.items.Exists(i => i.perf == perf && i.status == "C") ? "CONFIRMED" : u.ignored.Contains(perf) ? "IGNORED" : ""; }
@@ -201,7 +203,7 @@ namespace FringeStub
         public void GetShowDetailsV2(string token, string show_autoinc, ref string wishlist, ref string rating, ref string showname, ref string actors, ref string companyname, ref string genre, ref string description, ref string venuecode, ref string venuename, ref string venueaddress, ref string venuepostcode, ref string website, ref string showonsale, ref string warnings, ref string age_limit, ref string on_sale_from, ref string late_entry_allowed, ref string wheelchair_accessible, ref string re_entry_allowed, ref string min_age, ref string performance_room, ref string photo_reference, ref string air_conditioned, ref string image_url, ref string sgn, ref string latitude, ref string longitude, ref bool long_show, ref string whichpart, ref int length, ref string starttime)
         {
             User u = U(token) ?? guest;
-            Show s = ShowOf(N(show_autoinc)) ?? new Show { title = "", company = "", genre = "", description = "", room = "", age_limit = "", warnings = "", website = "", status = "" };
+            Show s = (Ended(token) ? null : ShowOf(N(show_autoinc))) ?? new Show { title = "", company = "", genre = "", description = "", room = "", age_limit = "", warnings = "", website = "", status = "" };
             Venue v = s.venue == null ? new Venue { number = "", name = "", address = "", postcode = "", wheelchair = "", aircon = "" } : VenueOf(s);
             LongPart lp;
             if (!u.parts.TryGetValue(s.no, out lp)) lp = new LongPart { which_part = "", length_mins = "", starts_at = "" };

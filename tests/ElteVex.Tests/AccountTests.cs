@@ -95,15 +95,26 @@ namespace ElteVex.Tests
         [Fact]
         public void FacebookSignInRegistersThenLogsOnTheAccount()
         {
-            string email = App.NewEmail();
+            string email = App.NewEmail(), storage;
             using (var app = new App())
             {
+                // A Log On screen opened and left before must not log on as well.
                 app.Pick("tableMenu", "Logon / Register");
-                string screen = app.Do("facebook Ann Lee " + email);
+                app.Do("back");
+                app.Pick("tableMenu", "Logon / Register");
+                string screen = app.Do("tap chkAutoFacebook", "facebook Ann Lee " + email);
                 Assert.StartsWith("[Details] My Details", screen);
+                Assert.DoesNotContain("toast:", screen);
                 Assert.Contains("txtName: \"Ann Lee\"", screen);
                 Assert.Contains("Welcome Ann Lee", app.Do("tap cmdSave"));
-
+                storage = app.Storage;
+            }
+            // The phone keeps the Facebook account, and the automatic logon holds at each start.
+            for (int start = 0; start < 2; start++)
+                using (var app = new App(storage))
+                    Assert.Contains("Welcome Ann Lee", app.Screen);
+            using (var app = new App(storage))
+            {
                 app.Do("item tableMenu " + app.Row("tableMenu", "Log Out"));
                 app.Pick("tableMenu", "Logon / Register");
                 Assert.Contains("cmdFacebook: [Log On with Facebook]", app.Screen);
@@ -130,14 +141,17 @@ namespace ElteVex.Tests
         [Fact]
         public void ASessionThatTheServerEndedSignsOutBackToTheMainMenu()
         {
-            using (var app = App.SignedIn())
-            {
-                service.StartService();
-                string screen = app.Pick("tableMenu", "My Schedule");
-                Assert.StartsWith("[MainActivity]", screen);
-                Assert.Contains("toast: You have been logged off by the server, please log on again.", screen);
-                Assert.Contains("Logon / Register", screen);
-            }
+            using (var app = new App())
+                foreach (string entry in new[] { "Random Show", "My Schedule" })
+                {
+                    app.Register(App.NewEmail());
+                    app.Do("tap cmdSave");
+                    service.StartService();
+                    string screen = app.Pick("tableMenu", entry);
+                    Assert.StartsWith("[MainActivity]", screen);
+                    Assert.Contains("toast: You have been logged off by the server, please log on again.", screen);
+                    Assert.Contains("Logon / Register", screen);
+                }
         }
     }
 }

@@ -43,6 +43,7 @@ namespace ElteVex.Tests
         public void DescriptionsLoseTheirTagsAndRecommendationsAreCut()
         {
             Assert.Equal("Tom & Jerry live", common.RemoveHTMLTags("<p>Tom &amp; <b>Jerry</b> live</p>"));
+            Assert.Equal("Boxes.\nBring one.\nOr two.", common.RemoveHTMLTags("<p>Boxes.</p><p>Bring one.<br/>Or two.</p>"));
             Assert.Equal("abc...", common.RestrictToChars("abcdef", 3));
             Assert.Equal("abc", common.RestrictToChars("abc", 3));
         }

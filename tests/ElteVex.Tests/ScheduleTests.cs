@@ -128,6 +128,10 @@ namespace ElteVex.Tests
                 Assert.Contains("cmdIgnore: [Ignore]", screen);
                 Assert.Contains("toast: Performance marked as Ignored.", app.Do("tap cmdIgnore"));
                 Assert.Contains("Jazz on the Mile | St Giles Studio | IGNORED", app.Screen);
+
+                Assert.Contains("cmdIgnore: [Remove Ignored]", app.Pick("viewCal", "Jazz on the Mile"));
+                Assert.Contains("toast: Performance no longer marked as Ignored.", app.Do("tap cmdIgnore"));
+                Assert.Contains("Jazz on the Mile | St Giles Studio | PROVISIONAL", app.Screen);
             }
         }
 
@@ -269,6 +273,7 @@ namespace ElteVex.Tests
                 Assert.Contains("txtMinGap: \"25\"", screen);
                 Assert.Contains("txtFrom: \"20/08/2020\"", screen);
                 Assert.Contains("txtTo: \"25/08/2020\"", screen);
+                Assert.Contains("Welcome Robin Roe", app.Do("type txtName Robin Roe", "tap cmdSave"));
             }
         }
     }
