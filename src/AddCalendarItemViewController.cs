@@ -5,6 +5,7 @@ using System.Threading;
 using Android.App;
 using Android.OS;
 using Android.Views;
+using Android.Views.InputMethods;
 using Android.Widget;
 using ElteVex.FringeSVC;
 
@@ -59,6 +60,7 @@ namespace ElteVex
 
             if (g_autoinc == "-1") return;
 
+            Common utils = new Common();
             uiv.Visibility = ViewStates.Visible;
             ThreadPool.QueueUserWorkItem(o =>
             {
@@ -69,7 +71,7 @@ namespace ElteVex
 
                     RunOnUiThread(() =>
                     {
-                        var culture = new Common().GetCulture();
+                        var culture = utils.GetCulture();
                         foreach (CalcScheduleItem item in items)
                         {
                             if (item.autoinc != g_autoinc) continue;
@@ -86,7 +88,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }
@@ -114,12 +116,35 @@ namespace ElteVex
             return base.OnOptionsItemSelected(item);
         }
 
+        public override bool DispatchTouchEvent(MotionEvent zevent)
+        {
+            //to hide the keyboard when an edit box has focus but it is not visible
+
+            if (zevent.Action == MotionEventActions.Down)
+            {
+                View cfocus = CurrentFocus;
+                if (cfocus is EditText)
+                {
+                    Android.Graphics.Rect outRect = new Android.Graphics.Rect();
+                    cfocus.GetGlobalVisibleRect(outRect);
+                    if (!outRect.Contains((int)zevent.RawX, (int)zevent.RawY))
+                    {
+                        cfocus.ClearFocus();
+                        ((InputMethodManager)GetSystemService(Android.Content.Context.InputMethodService)).HideSoftInputFromWindow(cfocus.WindowToken, 0);
+                    }
+                }
+            }
+
+            return base.DispatchTouchEvent(zevent);
+        }
+
         /// <summary>
         /// A "to" time before the "from" time ends on the next day.
         /// </summary>
         private void CmdSave_Click(object sender, EventArgs e)
         {
-            var culture = new Common().GetCulture();
+            Common utils = new Common();
+            var culture = utils.GetCulture();
             string free_text = txtText.Text.Trim();
             string postcode = txtPostcode.Text.Trim().ToUpper();
             DateTime date_from, date_to;
@@ -154,7 +179,7 @@ namespace ElteVex
                     {
                         if (ret == "")
                         {
-                            new Common().HandleLoggedOffByServer(this, uiv);
+                            utils.HandleLoggedOffByServer(this, uiv);
                             return;
                         }
                         ThisApp.changed_from_show = true;
@@ -166,7 +191,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }
@@ -175,6 +200,7 @@ namespace ElteVex
 
         private void CmdDelete_Click(object sender, EventArgs e)
         {
+            Common utils = new Common();
             uiv.Visibility = ViewStates.Visible;
             ThreadPool.QueueUserWorkItem(o =>
             {
@@ -194,7 +220,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }

@@ -51,6 +51,7 @@ namespace ElteVex
             string mytoken = ThisApp.token;
             if (mytoken == "") mytoken = "YOUR_DEFAULT_TOKEN";
 
+            Common utils = new Common();
             ThreadPool.QueueUserWorkItem(o =>
             {
                 try
@@ -71,7 +72,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }

@@ -4,6 +4,7 @@ using System.Threading;
 using Android.App;
 using Android.OS;
 using Android.Views;
+using Android.Views.InputMethods;
 using Android.Widget;
 using ElteVex.FringeSVC;
 
@@ -55,6 +56,7 @@ namespace ElteVex
             ActionBar.SetDisplayHomeAsUpEnabled(true);
             toolbar.SetTitleTextColor(Android.Graphics.Color.Rgb(255, 255, 255));
 
+            Common utils = new Common();
             ThreadPool.QueueUserWorkItem(o =>
             {
                 try
@@ -67,11 +69,11 @@ namespace ElteVex
                     {
                         if (user.usernumber <= 0)
                         {
-                            new Common().HandleLoggedOffByServer(this, uiv);
+                            utils.HandleLoggedOffByServer(this, uiv);
                             return;
                         }
                         g_user = user;
-                        var culture = new Common().GetCulture();
+                        var culture = utils.GetCulture();
                         txtName.Text = user.name;
                         txtFrom.Text = user.from.ToString("dd/MM/yyyy", culture);
                         txtTo.Text = user.to.ToString("dd/MM/yyyy", culture);
@@ -87,7 +89,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }
@@ -115,12 +117,35 @@ namespace ElteVex
             return base.OnOptionsItemSelected(item);
         }
 
+        public override bool DispatchTouchEvent(MotionEvent zevent)
+        {
+            //to hide the keyboard when an edit box has focus but it is not visible
+
+            if (zevent.Action == MotionEventActions.Down)
+            {
+                View cfocus = CurrentFocus;
+                if (cfocus is EditText)
+                {
+                    Android.Graphics.Rect outRect = new Android.Graphics.Rect();
+                    cfocus.GetGlobalVisibleRect(outRect);
+                    if (!outRect.Contains((int)zevent.RawX, (int)zevent.RawY))
+                    {
+                        cfocus.ClearFocus();
+                        ((InputMethodManager)GetSystemService(Android.Content.Context.InputMethodService)).HideSoftInputFromWindow(cfocus.WindowToken, 0);
+                    }
+                }
+            }
+
+            return base.DispatchTouchEvent(zevent);
+        }
+
         private void CmdSave_Click(object sender, EventArgs e)
         {
             // Nothing to save until the details have loaded.
             if (g_user == null) return;
 
-            var culture = new Common().GetCulture();
+            Common utils = new Common();
+            var culture = utils.GetCulture();
             DateTime from, to;
             int min_gap, max_shows;
             double min_sleep, speed, budget;
@@ -188,7 +213,7 @@ namespace ElteVex
                     {
                         if (!saved)
                         {
-                            new Common().HandleLoggedOffByServer(this, uiv);
+                            utils.HandleLoggedOffByServer(this, uiv);
                             return;
                         }
                         ThisApp.username = user.name;
@@ -200,7 +225,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }

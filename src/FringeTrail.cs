@@ -6,6 +6,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Views;
+using Android.Views.InputMethods;
 using Android.Widget;
 using Android.Gms.Location;
 
@@ -68,6 +69,28 @@ namespace ElteVex
             return base.OnOptionsItemSelected(item);
         }
 
+        public override bool DispatchTouchEvent(MotionEvent zevent)
+        {
+            //to hide the keyboard when an edit box has focus but it is not visible
+
+            if (zevent.Action == MotionEventActions.Down)
+            {
+                View cfocus = CurrentFocus;
+                if (cfocus is EditText)
+                {
+                    Android.Graphics.Rect outRect = new Android.Graphics.Rect();
+                    cfocus.GetGlobalVisibleRect(outRect);
+                    if (!outRect.Contains((int)zevent.RawX, (int)zevent.RawY))
+                    {
+                        cfocus.ClearFocus();
+                        ((InputMethodManager)GetSystemService(Android.Content.Context.InputMethodService)).HideSoftInputFromWindow(cfocus.WindowToken, 0);
+                    }
+                }
+            }
+
+            return base.DispatchTouchEvent(zevent);
+        }
+
         private void CmdStart_Click(object sender, EventArgs e)
         {
             StartTrail();
@@ -79,8 +102,9 @@ namespace ElteVex
         /// </summary>
         protected void StartTrail()
         {
+            Common utils = new Common();
             DateTime dte;
-            if (!DateTime.TryParseExact(txtDate.Text.Trim() + " " + txtTime.Text.Trim(), "dd/MM/yyyy HH:mm", new Common().GetCulture(), DateTimeStyles.None, out dte)
+            if (!DateTime.TryParseExact(txtDate.Text.Trim() + " " + txtTime.Text.Trim(), "dd/MM/yyyy HH:mm", utils.GetCulture(), DateTimeStyles.None, out dte)
                 || dte.Year != 2020 || dte.Month != 8)
             {
                 SetErrorMessage("Please enter a date (dd/mm/yyyy) in August 2020 and a time (hh:mm).");
@@ -138,7 +162,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }
@@ -168,12 +192,13 @@ namespace ElteVex
 
         protected void OpenTrail(DateTime dte, double lat, double lon)
         {
+            Common utils = new Common();
             Intent intent = new Intent(this.ApplicationContext, typeof(CalendarViewController));
             List<string> extra_data = new List<string>();
             extra_data.Add("Y");
             extra_data.Add("");
             extra_data.Add("N");
-            extra_data.Add(dte.ToString("dd/MMM/yyyy HH:mm:ss", new Common().GetCulture()));
+            extra_data.Add(dte.ToString("dd/MMM/yyyy HH:mm:ss", utils.GetCulture()));
             extra_data.Add(lat.ToString());
             extra_data.Add(lon.ToString());
             intent.PutStringArrayListExtra("cal", extra_data);

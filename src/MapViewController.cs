@@ -82,6 +82,7 @@ namespace ElteVex
                 return;
             }
 
+            Common utils = new Common();
             ThreadPool.QueueUserWorkItem(o =>
             {
                 try
@@ -93,7 +94,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }
@@ -127,7 +128,8 @@ namespace ElteVex
         /// </summary>
         protected List<MarkerOptions> GetPlanMarkers()
         {
-            DateTime day = Convert.ToDateTime(g_date, new Common().GetCulture()).Date;
+            Common utils = new Common();
+            DateTime day = Convert.ToDateTime(g_date, utils.GetCulture()).Date;
             FringeService2020 svc = new FringeService2020();
             CalcScheduleItem[] items = svc.ReadCalendarFromDB(ThisApp.token, false);
 

@@ -45,6 +45,7 @@ namespace ElteVex
             string mytoken = ThisApp.token;
             if (mytoken == "") mytoken = "YOUR_DEFAULT_TOKEN";
 
+            Common utils = new Common();
             ThreadPool.QueueUserWorkItem(o =>
             {
                 try
@@ -70,7 +71,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }

@@ -53,6 +53,7 @@ namespace ElteVex
             string token = ThisApp.token;
             if (token == "") token = "YOUR_DEFAULT_TOKEN";
 
+            Common utils = new Common();
             ThreadPool.QueueUserWorkItem(o =>
             {
                 try
@@ -84,7 +85,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
-                        new Common().ShowError(this);
+                        utils.ShowError(this);
                         uiv.Visibility = ViewStates.Gone;
                     });
                 }
