@@ -109,7 +109,7 @@ namespace ElteVex
                 {
                     Common default_error = new Common();
                     default_error.ShowError(this, "", "");
-                    uiv.Visibility = ViewStates.Gone;
+                    RunOnUiThread(() => { uiv.Visibility = ViewStates.Gone; });
                 }
 
 
@@ -201,7 +201,8 @@ namespace ElteVex
 
 
 
-            tableItems.Clear();
+            // The rows are built here and handed to the adapter's list on the UI thread.
+            List<TableItem> rows = new List<TableItem>();
             // GetUpperBound(0) is Length - 1, so an empty array gives -1 and the loop is skipped.
             for (int j = 0; j <= results.GetUpperBound(0); j++)
             {
@@ -210,22 +211,22 @@ namespace ElteVex
                 item.SubHeading = results[j].venue;
                 item.LinkData = results[j].autoinc;
                 item.status = "SEARCH";
-                tableItems.Add(item);
+                rows.Add(item);
 
             }
             // An empty result becomes a single INFO row, so the list is never blank.
-            if (tableItems.Count == 0)
+            if (rows.Count == 0)
             {
                 TableItem item = new TableItem();
                 item.Heading = "No Shows Found";
                 item.SubHeading = "";
                 item.LinkData = "";
                 item.status = "INFO";
-                tableItems.Add(item);
+                rows.Add(item);
 
             }
             // Scrolls back to the first row after a refill.
-            RunOnUiThread(() => { adp.NotifyDataSetChanged(); viewSearch.SetSelection(0); Common c = new Common(); uiv.Visibility = ViewStates.Gone; });
+            RunOnUiThread(() => { tableItems.Clear(); tableItems.AddRange(rows); adp.NotifyDataSetChanged(); viewSearch.SetSelection(0); Common c = new Common(); uiv.Visibility = ViewStates.Gone; });
             return;
         }
         public string GetLinkData(int n)

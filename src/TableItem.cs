@@ -22,13 +22,12 @@ namespace ElteVex
         {
         }
         /// <summary>
-        /// Browse rows link to their own heading. Their status is lowercase, so the switch sends
-        /// them to the default branch rather than the BROWSE case.
+        /// Browse rows link to their own heading, and TableSource draws them in its BROWSE case.
         /// </summary>
         public TableItem(string heading, Boolean browse = false)
         {
             Heading = heading; SubHeading = "";
-            if (browse) { LinkData = heading; status = "browse"; }
+            if (browse) { LinkData = heading; status = "BROWSE"; }
         }
         /// <summary>
         /// SubHeading is set to "" so the row only counts as a spacer when the heading is also "".

@@ -87,6 +87,7 @@ namespace Android.App
         public void SetContentView(int layoutResID)
         {
             Content = Phone.Device.Inflate(layoutResID, this);
+            Content.OnScreen = true;
         }
 
         public T FindViewById<T>(int id) where T : View

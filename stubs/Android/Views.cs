@@ -23,8 +23,19 @@ namespace Android.Views
         }
 
         public int Id { get; set; } = NoId;
-        public ViewStates Visibility { get; set; }
+        ViewStates visibility;
+        public ViewStates Visibility { get { return visibility; } set { CheckThread(); visibility = value; } }
         internal ViewGroup ParentGroup;
+        internal bool OnScreen;
+
+        /// <summary>A view on an activity's screen may be changed only on the UI thread, as on a phone.</summary>
+        internal void CheckThread()
+        {
+            View root = this;
+            while (root.ParentGroup != null) root = root.ParentGroup;
+            if (root.OnScreen && !Phone.Device.OnUiThread)
+                throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
+        }
 
         public event EventHandler Click;
         public event EventHandler<KeyEventArgs> KeyPress;

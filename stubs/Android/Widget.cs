@@ -22,6 +22,7 @@ namespace Android.Widget
             get { return text; }
             set
             {
+                CheckThread();
                 text = value ?? "";
                 AfterTextChanged?.Invoke(this, new Android.Text.AfterTextChangedEventArgs());
             }

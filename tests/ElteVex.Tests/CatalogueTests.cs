@@ -7,8 +7,11 @@ namespace ElteVex.Tests
     [Collection("app")]
     public class CatalogueTests
     {
+        readonly AppFixture service;
+
         public CatalogueTests(AppFixture service)
         {
+            this.service = service;
         }
 
         [Fact]
@@ -24,6 +27,19 @@ namespace ElteVex.Tests
                 screen = app.Do("back", "type barSearch zzqx", "enter barSearch");
                 Assert.StartsWith("[SearchViewController]", screen);
                 Assert.Contains("No Shows Found |  | INFO", screen);
+
+                service.Dispose();
+                try
+                {
+                    screen = app.Do("back", "submit barSearch hamlet");
+                    Assert.StartsWith("[SearchViewController]", screen);
+                    Assert.Contains("dialog: Error", screen);
+                    Assert.DoesNotContain("progressBar1", screen);
+                }
+                finally
+                {
+                    service.StartService();
+                }
             }
         }
 
@@ -33,8 +49,8 @@ namespace ElteVex.Tests
             using (var app = new App())
             {
                 string screen = app.Pick("tableMenu", "Browse");
-                Assert.Contains("[0] A |  | browse", screen);
-                Assert.Contains("Dance |  | browse", screen);
+                Assert.Contains("[0] A |  | BROWSE", screen);
+                Assert.Contains("Dance |  | BROWSE", screen);
 
                 screen = app.Do("item lstBrowse 7");
                 Assert.StartsWith("[SearchViewController] Browse", screen);
