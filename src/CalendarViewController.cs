@@ -280,6 +280,8 @@ namespace ElteVex
 						{
 							RunOnUiThread(() =>
 							{
+								Common utils = new Common();
+								utils.ShowError(this);
 								uiv.Visibility = Android.Views.ViewStates.Gone;
 							});
 						}
@@ -303,6 +305,8 @@ namespace ElteVex
 						{
 							RunOnUiThread(() =>
 							{
+								Common utils = new Common();
+								utils.ShowError(this);
 								uiv.Visibility = Android.Views.ViewStates.Gone;
 							});
 						}
@@ -661,9 +665,9 @@ namespace ElteVex
 
 		protected void DisplayCancelledShows()
     {
+			tableItems.Clear();
 			RunOnUiThread(() =>
 			{
-				tableItems.Clear();
 				lblRecalc.Visibility = Android.Views.ViewStates.Gone;
 				cmdRemoveAll.Visibility = Android.Views.ViewStates.Visible;
 				lblTotals.Text = "Shows or Performances that you have scheduled or included on your Wishlist have been cancelled. If you have already booked tickets, you will be able to obtain refunds from the Fringe box-office.\n\nThe shows appear below for information, click \"Remove All\" to remove them.";
@@ -1011,7 +1015,7 @@ namespace ElteVex
                 // A price that cannot be parsed is shown as 0.00.
                 try
                 {
-					myp = System.Convert.ToDouble(one_show.price);
+					myp = System.Convert.ToDouble(one_show.price, CultureInfo.InvariantCulture);
 				}
 				catch
 				{
@@ -1101,7 +1105,7 @@ namespace ElteVex
 				{
 					lblRecalc.Text = lblRecalc.Text.Replace("Re-Calculate", "Calculate");
 				}
-				string overlap_message = CheckForOverlaps(ref items);
+				string overlap_message = CheckForOverlaps(ref items, user);
 				if (overlap_message != "")
 				{
 					lblRecalc.Text = overlap_message;
@@ -1317,12 +1321,9 @@ namespace ElteVex
 		/// after the next start. For example, a 14:00 end with a 10-minute walk and a 5-minute gap
 		/// gives 14:14, which is later than a 14:10 start.
 		/// </summary>
-		protected string CheckForOverlaps(ref FringeSVC.CalcScheduleItem[] lis)
+		protected string CheckForOverlaps(ref FringeSVC.CalcScheduleItem[] lis, FringeSVC.DBUser user)
 		{
 			if (ThisApp.token == "") return "";
-			FringeSVC.FringeService2020 fs = new FringeSVC.FringeService2020();
-			FringeSVC.DBUser user = new FringeSVC.DBUser();
-			fs.GetUserDetailsFromDB(ThisApp.token, ref user);
 			int min_gap = user.min_gap;
 
 			Common util = new Common();
@@ -1550,6 +1551,8 @@ namespace ElteVex
                     {
                         RunOnUiThread(() =>
                         {
+                            Common utils = new Common();
+                            utils.ShowError(this);
                             uiv.Visibility = Android.Views.ViewStates.Gone;
                         });
                     }
@@ -1736,6 +1739,7 @@ namespace ElteVex
                 {
                     RunOnUiThread(() =>
                     {
+                        utils.ShowError(this);
                         uiv.Visibility = Android.Views.ViewStates.Gone;
                     });
                 }
@@ -1834,6 +1838,7 @@ namespace ElteVex
 								.AppendQueryParameter(Android.Provider.CalendarContract.Calendars.InterfaceConsts.AccountName, "SyvaTec")
 								.AppendQueryParameter(Android.Provider.CalendarContract.Calendars.InterfaceConsts.AccountType, Android.Provider.CalendarContract.AccountTypeLocal).Build();
 					var uri = this.ContentResolver.Insert(sync_calendars, cv);
+					cursor.Close();
 					cl = new Android.Support.V4.Content.CursorLoader(this, calendars, calendars_projection, null, null, null);
 
 					cursor = (Android.Database.ICursor)cl.LoadInBackground();
@@ -1880,6 +1885,7 @@ namespace ElteVex
 				// it gives that calendar's id in column 0.
 				cursor.MoveToPosition(calno);
 				int calId = cursor.GetInt(0);
+				cursor.Close();
 				var eventsUri = Android.Provider.CalendarContract.Events.ContentUri;
 				string[] eventsProjection =
 				{
@@ -1913,8 +1919,8 @@ namespace ElteVex
 						{
 							// Matches an existing event only by exact title, and each cursor row
 							// can be claimed once through written[i], so two schedule items with
-							// the same title map to two separate events. The inner loop never
-							// calls MoveToNext, so only the first row is ever compared.
+							// the same title map to two separate events. A match leaves the cursor
+							// on its row for the comparison below.
 							var got_one = -1;
 							cursor2.MoveToFirst();
 							for (int i = 0; i < cursor2.Count; i++)
@@ -1925,6 +1931,7 @@ namespace ElteVex
 									written[i] = true;
 									break;
 								}
+								cursor2.MoveToNext();
 							}
 							// Events are written one hour earlier than the server times, and
 							// GetDateTimeMS then treats those shifted fields as UTC. The same
@@ -1975,8 +1982,8 @@ namespace ElteVex
 						{
 							// Only unclaimed events whose description contains the app name are
 							// deleted, so events the user added by hand to this calendar are kept.
-							// GetString(5) can be null for events without a description.
-							if (!written[i] && cursor2.GetString(5).Contains("SyvaTec"))
+							// GetString(5) is null for events without a description.
+							if (!written[i] && cursor2.GetString(5) != null && cursor2.GetString(5).Contains("SyvaTec"))
 							{
 								List<string> km = new List<string>();
 								km.Add(cursor2.GetString(0));
@@ -1984,6 +1991,7 @@ namespace ElteVex
 							}
 							cursor2.MoveToNext();
 						}
+						cursor2.Close();
 					}
 					uiv.Visibility = Android.Views.ViewStates.Gone;
 					Recal.Visibility = Android.Views.ViewStates.Visible;
@@ -1993,12 +2001,13 @@ namespace ElteVex
 		}
 		/// <summary>
 		/// Builds epoch milliseconds by reading the DateTime's fields as UTC wall-clock time and
-		/// ignoring its Kind. Calendar months are zero-based, hence Month - 1, and seconds are not
-		/// set, so they come from the current time of the Calendar instance.
+		/// ignoring its Kind. Calendar months are zero-based, hence Month - 1. Clear sets the
+		/// seconds and milliseconds to 0, so the same time always gives the same value.
 		/// </summary>
 		protected long GetDateTimeMS(DateTime d)
 		{
 			Java.Util.Calendar c = Java.Util.Calendar.GetInstance(Java.Util.TimeZone.GetTimeZone("UTC"));
+			c.Clear();
 			c.Set(d.Year, d.Month - 1, d.Day, d.Hour, d.Minute);
 			return c.TimeInMillis;
 		}

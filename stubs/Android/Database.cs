@@ -13,6 +13,7 @@ namespace Android.Database
         string GetString(int columnIndex);
         int GetInt(int columnIndex);
         long GetLong(int columnIndex);
+        void Close();
     }
 
     /// <summary>Starts before the first row.</summary>
@@ -48,6 +49,10 @@ namespace Android.Database
         public long GetLong(int columnIndex)
         {
             return Convert.ToInt64(rows[position][columnIndex]);
+        }
+
+        public void Close()
+        {
         }
     }
 }

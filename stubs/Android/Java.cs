@@ -58,6 +58,12 @@ namespace Java.Util
             return new Calendar { utc = DateTime.UtcNow, zone = zone };
         }
 
+        /// <summary>Every field unset: the epoch, with seconds and milliseconds 0.</summary>
+        public void Clear()
+        {
+            utc = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        }
+
         public void Set(int year, int month, int date, int hourOfDay, int minute)
         {
             DateTime local = TimeZoneInfo.ConvertTimeFromUtc(utc, zone.info);

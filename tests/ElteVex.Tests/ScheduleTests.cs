@@ -215,10 +215,20 @@ namespace ElteVex.Tests
                 Assert.Contains("title=Hamlet in Half an Hour", calendar);
                 Assert.Contains("eventLocation=St Giles Studio, EH1 1SR", calendar);
 
-                app.Do("item viewCal 0", "dialog Yes");
+                // The user adds an event without a description in the phone's calendar app; a
+                // second sync keeps it and leaves the unchanged events as they were.
+                var own = new Android.Content.ContentValues();
+                own.Put(Android.Provider.CalendarContract.Events.InterfaceConsts.CalendarId, 1);
+                own.Put(Android.Provider.CalendarContract.Events.InterfaceConsts.Title, "Dentist");
+                new Android.Content.ContentResolver().Insert(Android.Provider.CalendarContract.Events.ContentUri, own);
+                string[] events = calendar.Split('\n').Where(l => l.Contains("title=")).ToArray();
+                Assert.Contains("toast: The Sync to Calendar has been completed successfully.", app.Do("item viewCal 0", "dialog Yes"));
                 calendar = app.Phone.Do("calendar");
                 Assert.Contains("calendars: 1", calendar);
-                Assert.Contains("events: 2", calendar);
+                Assert.Contains("events: 3", calendar);
+                Assert.Contains("title=Dentist", calendar);
+                foreach (string e in events)
+                    Assert.Contains(e, calendar);
             }
         }
 
