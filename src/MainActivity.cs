@@ -213,8 +213,9 @@ namespace ElteVex
                         LocationRequest locationRequest = new LocationRequest().SetPriority(LocationRequest.PriorityHighAccuracy).SetInterval(300000).SetFastestInterval(120000);
 
                         // Kept in a field so the callback stays referenced while updates are
-                        // registered.
-                        flpc = new FusedLocationProviderCallback(this);
+                        // registered, and made once: a later request with the same callback
+                        // replaces the earlier one instead of adding another.
+                        flpc = flpc ?? new FusedLocationProviderCallback(this);
 
                         // With a null looper, updates are delivered on the calling thread, which
                         // needs a looper. This method runs on a pool thread, so the request is

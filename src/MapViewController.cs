@@ -118,7 +118,7 @@ namespace ElteVex
 
             List<MarkerOptions> markers = new List<MarkerOptions>();
             if (latitude != "" && longitude != "")
-                markers.Add(NewMarker(Convert.ToDouble(latitude), Convert.ToDouble(longitude), venuename, showname));
+                markers.Add(NewMarker(Convert.ToDouble(latitude, System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(longitude, System.Globalization.CultureInfo.InvariantCulture), venuename, showname));
             return markers;
         }
 

@@ -481,6 +481,7 @@ namespace ElteVex
                 }
                 catch
                 {
+                    RunOnUiThread(() => { uiv.Visibility = ViewStates.Gone; });
                     utils.ShowError(this);
                 }
             });
@@ -534,6 +535,7 @@ namespace ElteVex
                 }
                 catch
                 {
+                    RunOnUiThread(() => { uiv.Visibility = ViewStates.Gone; });
                     utils.ShowError(this);
                 }
             });
@@ -670,7 +672,7 @@ namespace ElteVex
             }
             else
             {
-                g_lat = Convert.ToDouble(latitude);
+                g_lat = Convert.ToDouble(latitude, System.Globalization.CultureInfo.InvariantCulture);
             }
             if (longitude == "")
             {
@@ -678,7 +680,7 @@ namespace ElteVex
             }
             else
             {
-                g_lon = Convert.ToDouble(longitude);
+                g_lon = Convert.ToDouble(longitude, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             // A missing show name for a signed-in user may mean the session has ended on the
@@ -710,15 +712,22 @@ namespace ElteVex
 
             WebClient web = new WebClient();
             // The image is fetched on its own pool thread so the text fields can fill without
-            // waiting for the download.
+            // waiting for the download. A show without an image, or a failed download, leaves
+            // the image empty.
             ThreadPool.QueueUserWorkItem(o => {
-                byte[] data = web.DownloadData(new Uri(image_url));
-                Bitmap bm = BitmapFactory.DecodeByteArray(data, 0, data.Length);
-                RunOnUiThread(() =>
+                try
                 {
-                    ShowImage.SetImageBitmap(bm);
-                    return;
-                });
+                    byte[] data = web.DownloadData(new Uri(image_url));
+                    Bitmap bm = BitmapFactory.DecodeByteArray(data, 0, data.Length);
+                    RunOnUiThread(() =>
+                    {
+                        ShowImage.SetImageBitmap(bm);
+                        return;
+                    });
+                }
+                catch
+                {
+                }
             });
             RunOnUiThread(() => {
                 ShowName.Text = showname;
