@@ -107,8 +107,8 @@ namespace ElteVex
                 }
                 catch
                 {
-                    Common default_error = new Common();
-                    default_error.ShowError(this, "", "");
+                    Common utils = new Common();
+                    utils.ShowError(this, "", "");
                     RunOnUiThread(() => { uiv.Visibility = ViewStates.Gone; });
                 }
 
@@ -140,7 +140,7 @@ namespace ElteVex
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            if (item.ItemId == 16908332/*android.R.id.home*/ )
+            if (item.ItemId == Android.Resource.Id.Home)
             {
                 this.Finish();
                 return true;
@@ -226,7 +226,7 @@ namespace ElteVex
 
             }
             // Scrolls back to the first row after a refill.
-            RunOnUiThread(() => { tableItems.Clear(); tableItems.AddRange(rows); adp.NotifyDataSetChanged(); viewSearch.SetSelection(0); Common c = new Common(); uiv.Visibility = ViewStates.Gone; });
+            RunOnUiThread(() => { tableItems.Clear(); tableItems.AddRange(rows); adp.NotifyDataSetChanged(); viewSearch.SetSelection(0); uiv.Visibility = ViewStates.Gone; });
             return;
         }
         public string GetLinkData(int n)
