@@ -123,8 +123,7 @@ namespace ElteVex
             // The extras carry positional strings. Index 0 is nearby mode, 1 is the show id, 2 is
             // cancelled mode, and optional indexes 3 to 10 follow. With fewer than 3 entries
             // OnCreate returns before SetContentView, which leaves the fields null for OnResume.
-            var twos = Intent.Extras.GetStringArrayList("cal")??new string[] { };
-            var cal_details = twos;
+            var cal_details = Intent.Extras.GetStringArrayList("cal")??new string[] { };
             if (cal_details.Count < 3)
             {
                 return;
@@ -559,7 +558,6 @@ namespace ElteVex
             DisplayCancelledShows();
             RunOnUiThread(() =>
             {
-                Common utils = new Common();
                 uiv.Visibility = Android.Views.ViewStates.Gone;
             });
         }
@@ -1263,8 +1261,7 @@ namespace ElteVex
                 to_time_with_travel = to_time_with_travel.AddMinutes(user.min_gap);
                 earliest_possible_next_time = to_time_with_travel.AddMinutes(-1);
                 last_to_time_with_travel = items[n].date_to;
-                TableItem nextitem = toadd;
-                nextitem.Heading = nextitem.Heading + items[n].date_from.ToString("HH:mm") + "-" + items[n].date_to.ToString("HH:mm") + " - " + items[n].free_text;
+                toadd.Heading = toadd.Heading + items[n].date_from.ToString("HH:mm") + "-" + items[n].date_to.ToString("HH:mm") + " - " + items[n].free_text;
 				toadd.SubHeading = items[n].venue_name;
 				toadd.LinkData = items[n].show_autoinc;
 				toadd.LinkData2 = items[n].autoinc;
@@ -1275,7 +1272,7 @@ namespace ElteVex
 				if (earliest_possible_next_time > items[n].date_from)
 				{
 					toadd.status += "OVERLAP";
-					nextitem.Heading = items[n].date_from.ToString("HH:mm") + "-" + items[n].date_to.ToString("HH:mm") + " - OVERLAP - " + items[n].free_text;
+					toadd.Heading = items[n].date_from.ToString("HH:mm") + "-" + items[n].date_to.ToString("HH:mm") + " - OVERLAP - " + items[n].free_text;
                 }
 				tableItems.Add(toadd);
 			}
@@ -1405,10 +1402,9 @@ namespace ElteVex
 				fs.GetUserDetailsFromDB(ThisApp.token, ref dbu);
 				if (dbu.usernumber <= 0)
 				{
-					Common util2 = new Common();
 					RunOnUiThread(() =>
 					{
-						util2.HandleLoggedOffByServer(this, uiv);
+						util.HandleLoggedOffByServer(this, uiv);
 					});
 					return;
 				}
@@ -1492,7 +1488,6 @@ namespace ElteVex
 		void Lst_ItemClick(object sender, Android.Widget.AdapterView.ItemClickEventArgs e)
 		{
             bool from_performance_data = false;
-			var dta = tableItems[e.Position];
 			string LinkedShows = "";
 			string status = "";
 			string performance_autoinc = "";

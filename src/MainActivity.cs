@@ -112,7 +112,7 @@ namespace ElteVex
         {
             if (zevent.Action == MotionEventActions.Down)
             {
-                View v = CurrentFocus as View;
+                View v = CurrentFocus;
                 if (v is EditText)
                 {
                     Rect outRect = new Rect();
@@ -239,10 +239,7 @@ namespace ElteVex
 
         protected void SetErrorMessage(string mess)
         {
-            Toast toast;
-
-            toast = Toast.MakeText(BaseContext, mess, ToastLength.Long);
-            toast.Show();
+            Toast.MakeText(BaseContext, mess, ToastLength.Long).Show();
         }
 
         /// <summary>
@@ -523,10 +520,7 @@ namespace ElteVex
         /// </summary>
         protected void AddTableItem(string item_disp, string item_desc)
         {
-            TableItem ti;
-
-            ti = new TableItem(item_disp, "MAIN~" + item_desc);
-            tableItems.Add(ti);
+            tableItems.Add(new TableItem(item_disp, "MAIN~" + item_desc));
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace ElteVex
         {
             if (zevent.Action == MotionEventActions.Down)
             {
-                View v = CurrentFocus as View;
+                View v = CurrentFocus;
                 if (v is EditText)
                 {
                     Rect outRect = new Rect();
@@ -96,10 +96,7 @@ namespace ElteVex
 
         protected void SetErrorMessage(string mess)
         {
-            Toast toast;
-
-            toast = Toast.MakeText(BaseContext, mess, ToastLength.Long);
-            toast.Show();
+            Toast.MakeText(BaseContext, mess, ToastLength.Long).Show();
         }
 
         private void CmdRequest_Click(object sender, EventArgs e)
