@@ -312,11 +312,11 @@ namespace ElteVex
 					});
 					return true;
 				case 9999:
-					Android.Content.Intent intent1 = new Android.Content.Intent(this.ApplicationContext, typeof(AddCalendarItemViewController));
+					Android.Content.Intent intent = new Android.Content.Intent(this.ApplicationContext, typeof(AddCalendarItemViewController));
 					var cc = new List<string>();
 					cc.Add("-1");
-					intent1.PutStringArrayListExtra("addcal", cc);
-					this.StartActivity(intent1);
+					intent.PutStringArrayListExtra("addcal", cc);
+					this.StartActivity(intent);
 					return true;
 
 			}
@@ -367,10 +367,10 @@ namespace ElteVex
             // screen is already a nearby one.
             if ((ThisApp.perf_autoinc_to_search_after>0)&&(!g_nearby_mode))
             {
-                Android.Content.Intent intent1 = new Android.Content.Intent(this.ApplicationContext, typeof(CalendarViewController));
+                Android.Content.Intent intent = new Android.Content.Intent(this.ApplicationContext, typeof(CalendarViewController));
                 List<string> cal_details = new List<string> { "N", "-1","N","","", "", "N", "", "", "N", "Y" };
-                intent1.PutStringArrayListExtra("cal", cal_details);
-                this.StartActivity(intent1);
+                intent.PutStringArrayListExtra("cal", cal_details);
+                this.StartActivity(intent);
                 return;
             }
 
@@ -532,14 +532,14 @@ namespace ElteVex
             if (wishlist_remove.GetUpperBound(0) >= 0)
             {
                 int n = 0;
-                foreach (var one_method in wishlist_remove)
+                foreach (var one_show in wishlist_remove)
                 {
                     // Wishlist shows already handled through a cancelled performance are skipped,
                     // so each one is removed only once.
                     bool found = false;
                     foreach (var one_perf in perf_remove)
                     {
-                        if (one_perf.show_autoinc == one_method.autoinc)
+                        if (one_perf.show_autoinc == one_show.autoinc)
                         {
                             found = true;
                             break;
@@ -548,7 +548,7 @@ namespace ElteVex
                     if (!found)
                     {
                         n++;
-                        fs.RemoveShowFromWishlist(ThisApp.token, one_method.autoinc.ToString());
+                        fs.RemoveShowFromWishlist(ThisApp.token, one_show.autoinc.ToString());
                     }
                 }
             }
@@ -703,12 +703,12 @@ namespace ElteVex
 			if (wishlist_remove.GetUpperBound(0)>=0)
 			{
 				int n = 0;
-				foreach (var one_method in wishlist_remove)
+				foreach (var one_show in wishlist_remove)
 				{
 					bool found = false;
 					foreach (var one_perf in perf_remove)
 					{
-						if (one_perf.show_autoinc == one_method.autoinc)
+						if (one_perf.show_autoinc == one_show.autoinc)
 						{
 							found = true;
 							break;
@@ -718,10 +718,10 @@ namespace ElteVex
 					{
 						n++;
 						TableItem ti = new TableItem();
-						ti.Heading = one_method.title;
+						ti.Heading = one_show.title;
 						ti.SubHeading = "On Wishlist";
 						ti.status = "WISHLIST";
-						ti.LinkData = one_method.autoinc;
+						ti.LinkData = one_show.autoinc;
 						ti.LinkData2 = "";
 						ti.LinkData3 = "";
                         tableItems.Add(ti);
@@ -1500,22 +1500,22 @@ namespace ElteVex
 			if (status == "INFO" || LinkedShows == "INFO") return;
 			if (status == "VENUEHEADER")
 			{
-				Android.Content.Intent intent13 = new Android.Content.Intent(this.ApplicationContext, typeof(VenueViewController));
+				Android.Content.Intent intent = new Android.Content.Intent(this.ApplicationContext, typeof(VenueViewController));
 				var cc = new List<string>();
 				cc.Add(venue_or_perf);
-				intent13.PutStringArrayListExtra("venue", cc);
-				this.StartActivity(intent13);
+				intent.PutStringArrayListExtra("venue", cc);
+				this.StartActivity(intent);
 				return;
 			} else if (status == "DATEHEADER")
 			{
-				Android.Content.Intent intent13 = new Android.Content.Intent(this.ApplicationContext, typeof(MapViewController));
+				Android.Content.Intent intent = new Android.Content.Intent(this.ApplicationContext, typeof(MapViewController));
 				var cc = new List<string>();
 				cc.Add("");
 				// LinkData for a date header is written as yyyyMMdd, so this parses it back by
 				// fixed substring positions.
 				cc.Add(new DateTime(Convert.ToInt32(LinkedShows.Substring(0, 4)), Convert.ToInt32(LinkedShows.Substring(4, 2)), Convert.ToInt32(LinkedShows.Substring(6, 2))).ToString("dd/MMM/yyyy"));
-				intent13.PutStringArrayListExtra("map", cc);
-				this.StartActivity(intent13);
+				intent.PutStringArrayListExtra("map", cc);
+				this.StartActivity(intent);
 				return;
 			}
             else if (status == "FINISHEDSHOWS")
@@ -1598,11 +1598,11 @@ namespace ElteVex
 			}
 			else
 			{
-				Android.Content.Intent intent13 = new Android.Content.Intent(this.ApplicationContext, typeof(AddCalendarItemViewController));
+				Android.Content.Intent intent = new Android.Content.Intent(this.ApplicationContext, typeof(AddCalendarItemViewController));
 				var cc = new List<string>();
 				cc.Add(performance_autoinc);
-				intent13.PutStringArrayListExtra("addcal", cc);
-				this.StartActivity(intent13);
+				intent.PutStringArrayListExtra("addcal", cc);
+				this.StartActivity(intent);
 			}
 
 		}

@@ -95,22 +95,22 @@ namespace ElteVex
             base.OnCreate(savedInstanceState);
 
             // get the parameters for this screen
-            IList<string> g_show = Intent.Extras.GetStringArrayList("show");
-            if (g_show == null)
+            IList<string> show_details = Intent.Extras.GetStringArrayList("show");
+            if (show_details == null)
             {
-                g_show = new List<string>();
+                show_details = new List<string>();
             }
             // With fewer than five entries, OnCreate returns before the layout is set. The screen
             // then stays blank and no handlers are attached.
-            if (g_show.Count() < 5)
+            if (show_details.Count() < 5)
             {
                 return;
             }
-            var show_autoinc = g_show[0];
-            var perf_autoinc = g_show[1];
-            var status = g_show[2];
-            var dte = g_show[3];
-            var from_perf = g_show[4];
+            var show_autoinc = show_details[0];
+            var perf_autoinc = show_details[1];
+            var status = show_details[2];
+            var dte = show_details[3];
+            var from_perf = show_details[4];
             Common utils = new Common();
             // "RANDOM" maps to RANDOM_SHOW and an empty string maps to -1. Any other text must be
             // an integer, or Convert.ToInt32 throws.
@@ -224,10 +224,10 @@ namespace ElteVex
         private void LblWebsite_Click(object sender, EventArgs e)
         {
             var intent = new Intent(this.ApplicationContext, typeof(Help));
-            List<string> qrstring = new List<string>();
-            qrstring.Add(lblWebsite.Text.Trim());
-            qrstring.Add("Web-Site");
-            intent.PutStringArrayListExtra("help", qrstring);
+            List<string> weburl = new List<string>();
+            weburl.Add(lblWebsite.Text.Trim());
+            weburl.Add("Web-Site");
+            intent.PutStringArrayListExtra("help", weburl);
             this.StartActivity(intent);
         }
 
