@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ElteVex.Tests
 {
-    /// <summary>Jobs 1 to 6 and 27: the main menu, logging on and off, registering, and the session ending on the server.</summary>
+    /// <summary>The main menu, logging on and off, registering, and the session ending on the server.</summary>
     [Collection("app")]
     public class AccountTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace ElteVex.Tests
 {
-    /// <summary>Jobs 7 to 10 and 22 to 26: finding shows and the screens about them.</summary>
+    /// <summary>Finding shows and the screens about them.</summary>
     [Collection("app")]
     public class CatalogueTests
     {

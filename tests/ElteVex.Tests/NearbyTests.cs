@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ElteVex.Tests
 {
-    /// <summary>Jobs 17 to 19: nearby shows, the Fringe Trail and recommendations.</summary>
+    /// <summary>Nearby shows, the Fringe Trail and recommendations.</summary>
     [Collection("app")]
     public class NearbyTests
     {

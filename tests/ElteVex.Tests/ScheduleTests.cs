@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ElteVex.Tests
 {
-    /// <summary>Jobs 11 to 16, 20 and 21: a signed-in user's wish list, performances, schedule and details.</summary>
+    /// <summary>A signed-in user's wish list, performances, schedule and details.</summary>
     [Collection("app")]
     public class ScheduleTests
     {
