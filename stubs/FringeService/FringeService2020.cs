@@ -487,10 +487,8 @@ namespace FringeStub
             if (u == null) return "";
             Item it = u.items.Find(i => i.no == N(calendar_autoinc) && i.show <= 0);
             if (it == null) u.items.Add(it = new Item { no = next_item++ });
-            double[] ll;
-            postcodes.TryGetValue(Key(postcode), out ll);
             it.text = free_text ?? ""; it.from = date_from; it.to = date_to; it.postcode = (postcode ?? "").Trim().ToUpper();
-            it.lat = ll == null ? -999 : ll[0]; it.lon = ll == null ? -999 : ll[1];
+            GetLatLonFromPostcode(token, postcode, ref it.lat, ref it.lon);
             u.details.need_calculate = "Y";
             return it.no.ToString();
         }
